@@ -734,6 +734,11 @@ namespace TransMovie
         //
         private void pictureBox_SizeChanged(object sender, System.EventArgs e)
         {
+            if (data == null) // 起動時の処理
+            {
+                return;
+            }
+
             // ピクチャボックスの座標を設定
             Rectangle p = new Rectangle(pictureBox.Left, pictureBox.Top, pictureBox.Width, pictureBox.Height);
             data.picture_box_rect = p;
@@ -972,6 +977,87 @@ namespace TransMovie
         }
 
         //
+        // 動画ファイルを開く
+        //
+        private void openMovieToolStripMenuItem_Click(object sender, System.EventArgs e)
+        {
+            if (openFileDialog_Movie.ShowDialog() != DialogResult.OK)
+            {
+                return;     // キャンセルが押されたとき終了
+            }
+            if (data.play_state != (int)Data.PLAY_STATE.STOP)
+            {
+                // 再生中なら再生終了
+                eventproc.SendMessage((int)EventProc.MSG_ID.STOP, 0, 0);
+            }
+            OpenMovieFile(openFileDialog_Movie.FileName);
+            return;
+        }
+
+        //
+        // 変形パラメータ読込（メニュー）
+        //
+        private void paramReadToolStripMenuItem_Click(object sender, System.EventArgs e)
+        {
+            if (openFileDialog_prm.ShowDialog() == DialogResult.OK)
+            {
+                LoadTVParam(openFileDialog_prm.FileName);
+            }
+            return;
+        }
+
+        //
+        // 変形パラメータ読込（ボタン）
+        //
+        private void button_prm_read_Click(object sender, System.EventArgs e)
+        {
+            paramReadToolStripMenuItem_Click(sender, e);
+            return;
+        }
+
+        //
+        // 変換データ出力
+        //
+        private void button_save_Click(object sender, System.EventArgs e)
+        {
+            if (movie_saveFileDialog.ShowDialog() != DialogResult.OK)
+            {
+                return;     // キャンセルが押されたとき終了
+            }
+            // 出力はAVIのみ
+            if (String.Compare(Path.GetExtension(movie_saveFileDialog.FileName), ".avi", true) != 0)
+            {
+                MessageBox.Show(save_file_error1_msg, error_title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+            data.save_movie_file_name = movie_saveFileDialog.FileName;
+            eventproc.SendMessage((int)EventProc.MSG_ID.SAVE, 0, 0);
+            return;
+        }
+
+        //
+        // ウィンドウサイズ変更開始
+        //
+        private void MainForm_ResizeBegin(object sender, System.EventArgs e)
+        {
+            window_size = this.ClientSize;
+            return;
+        }
+
+        //
+        // ウィンドウサイズ変更終了
+        //
+        private void MainForm_ResizeEnd(object sender, System.EventArgs e)
+        {
+            // 手でサイズを変えたときはサイズメニューのチェックを外す
+            if (!window_size.Equals(this.ClientSize))
+            {
+                ChangeWindowSize(0);
+            }
+            return;
+        }
+
+        //
         // キャプチャ用D&D受け入れ
         //
         private void MainForm_DragEnter(object sender, System.Windows.Forms.DragEventArgs e)
@@ -996,7 +1082,6 @@ namespace TransMovie
         private void MainForm_DragDrop(object sender, System.Windows.Forms.DragEventArgs e)
         {
             string[] f;
-            int ret;
 
             f = (string[])(e.Data.GetData(DataFormats.FileDrop,false));
             if (f == null || f.Length == 0)
@@ -1007,17 +1092,7 @@ namespace TransMovie
             // 拡張子によって読み込みと表示を分ける
             if (String.Compare(System.IO.Path.GetExtension(f[0]), ".prm", true) == 0)
             {
-                ret = ReadTVParam(f[0]);    // パラメータファイル読込
-                // ReadTVParam returns -1 for a malformed file and 0 for success. Any other value
-                // shows nothing and skips the check.
-                if (ret == -1)  // パラメータ異常
-                {
-                    MessageBox.Show(param_format_error_msg, param_format_error_title, MessageBoxButtons.OK, MessageBoxIcon.Error);
-                }
-                else if (ret == 0)   // 読み込み正常終了
-                {
-                    CheckChangeTransData(true);     // 変形データの整合性チェック
-                }
+                LoadTVParam(f[0]);          // パラメータファイル読込
             }
             else
             {
@@ -1040,7 +1115,8 @@ namespace TransMovie
             FileInfo file = new FileInfo("TransMovieHelp.chm");
             if (file.Exists)
             {
-                Process.Start("TransMovieHelp.chm");
+                // Mono は関連付けでファイルを開けないので、デスクトップのビューアを xdg-open で起動する
+                Process.Start("xdg-open", "TransMovieHelp.chm");
             }
             else
             {
@@ -1053,7 +1129,7 @@ namespace TransMovie
         {
             Protect p = Protect.getInstance();
             p.StartPosition = FormStartPosition.CenterParent;
-            p.ShowDialog();
+            p.ShowDialog(this);
             // CheckRegistory is called with false here, unlike at start-up. The registration menu
             // hides only after a successful registration.
             if (p.CheckRegistory(false) == LICENSE_REGISTRATION_OK)
@@ -1081,6 +1157,135 @@ namespace TransMovie
             this.trackBar_play.Value = 0;
 
             return;
+        }
+
+        //
+        // Pathの初期化
+        //
+        private void InitializePath()
+        {
+            // 設定ファイルは実行ファイルと同じフォルダ
+            iniFileName = Path.Combine(Application.StartupPath, "TransMovie.ini");
+            return;
+        }
+
+        //
+        // 動画ファイル読込
+        //
+        unsafe private void OpenMovieFile(string fileName)
+        {
+            // 前の動画ファイルを閉じる
+            if (fsMov != null)
+            {
+                fsMov.Close();
+                fsMov = null;
+            }
+            try
+            {
+                // 読込中の動画ファイルは開いたままにする
+                fsMov = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+            }
+            catch (Exception)
+            {
+                // 開けないファイルは再生できないことがキャプチャで通知される
+            }
+            data.open_movie_file_name = fileName;
+            data.open_movie_file_ex = Path.GetExtension(fileName);
+
+            // 動画の読込（先頭フレームのキャプチャ）
+            eventproc.SendMessage((int)EventProc.MSG_ID.CAPTURE, 0, 0);
+            setInitializeControl();
+            CheckChangeTransData(false);
+
+            return;
+        }
+
+        //
+        // 変形パラメータファイル読込と結果の表示
+        //
+        private void LoadTVParam(string fileName)
+        {
+            int ret = ReadTVParam(fileName);    // パラメータファイル読込
+            // ReadTVParam returns -1 for a malformed file and 0 for success. Any other value
+            // shows nothing and skips the check.
+            if (ret == -1)  // パラメータ異常
+            {
+                MessageBox.Show(param_format_error_msg, param_format_error_title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            else if (ret == 0)   // 読み込み正常終了
+            {
+                CheckChangeTransData(true);     // 変形データの整合性チェック
+            }
+            return;
+        }
+
+        //
+        // 変形パラメータファイル読込
+        // 戻り値 0:正常 -1:読めない・異常 -2:入出力サイズ不一致 -3:割付サイズが入出力サイズより大きい
+        //
+        private int ReadTVParam(string fileName)
+        {
+            int[] size = new int[6];    // 入力幅, 入力高さ, 出力幅, 出力高さ, 割付幅, 割付高さ
+            float[] map;
+            int ret = 0;
+
+            // 前のパラメータファイルを閉じる
+            if (fsPrm != null)
+            {
+                fsPrm.Close();
+                fsPrm = null;
+            }
+            try
+            {
+                fsPrm = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read);
+                BinaryReader br = new BinaryReader(fsPrm);
+                for (int i = 0; i < size.Length; i++)
+                {
+                    size[i] = br.ReadInt32();
+                }
+                // 0以下のサイズ、割付サイズと合わない長さは異常
+                if (Array.Exists(size, s => s <= 0) || fsPrm.Length != 24 + (long)size[4] * size[5] * 8)
+                {
+                    ret = -1;
+                }
+                else if (size[0] != size[2] || size[1] != size[3])
+                {
+                    MessageBox.Show(param_size_error1_msg, param_format_error_title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    ret = -2;
+                }
+                else if (size[4] > size[2] || size[5] > size[3])
+                {
+                    MessageBox.Show(param_size_error2_msg, param_format_error_title, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    ret = -3;
+                }
+                else
+                {
+                    map = new float[size[4] * size[5] * 2];
+                    for (int i = 0; i < map.Length; i++)
+                    {
+                        map[i] = br.ReadSingle();
+                    }
+                    data.trans_width = size[0];
+                    data.trans_height = size[1];
+                    data.trans_map_width = size[4];
+                    data.trans_map_height = size[5];
+                    data.trans_map = map;
+                    data.tv_parameter_name = fileName.ToCharArray();
+                    label_transData.Text = Path.GetFileName(fileName);
+                }
+            }
+            catch (Exception)
+            {
+                ret = -1;   // 読めないファイル
+            }
+
+            // 読み込めなかったファイルは閉じる
+            if (ret != 0 && fsPrm != null)
+            {
+                fsPrm.Close();
+                fsPrm = null;
+            }
+            return ret;
         }
 
         //
@@ -1186,12 +1391,10 @@ namespace TransMovie
                         // 50%縮小
                         int a = this.data.movie_width / 2 - this.ClientSize.Width;
                         this.Width += a;
-                        int b = this.data.movie_height / 2 - this.ClientSize.Height + this.menuStrip.Height;
-                        // The constant 206 is the height the menu strip leaves out. It covers the
-                        // trackbar, panel and option controls below the picture box. For a 640x480
-                        // movie at 50 percent, the picture height target is 240, plus
-                        // menuStrip.Height, plus 206.
-                        this.Height += b + 206;
+                        // ピクチャボックスはフォームと同じだけ伸縮するので、その高さの差だけ変える
+                        // (Mono ではフォームが拡大されるため、下のコントロールの高さは一定でない)
+                        int b = this.data.movie_height / 2 - this.pictureBox.Height;
+                        this.Height += b;
                         break;
                     }
                 case 2:
@@ -1199,7 +1402,7 @@ namespace TransMovie
                         // 100%表示
                         int a = data.movie_width - this.ClientSize.Width;
                         this.Width += a;
-                        int b = menuStrip.Height + data.movie_height - this.ClientSize.Height + 206;
+                        int b = data.movie_height - this.pictureBox.Height;
                         this.Height += b;
                         break;
                     }
@@ -1208,7 +1411,7 @@ namespace TransMovie
                         // 200%表示
                         int a = this.data.movie_width * 2 - this.ClientSize.Width;
                         this.Width += a;
-                        int b = this.data.movie_height * 2 + 206 - this.ClientSize.Height + this.menuStrip.Height;
+                        int b = this.data.movie_height * 2 - this.pictureBox.Height;
                         this.Height += b;
                         break;
                     }
