@@ -1110,13 +1110,12 @@ namespace TransMovie
 
         private void helpToolStripMenuItem1_Click(object sender, EventArgs e)
         {
-            // The relative name is resolved against the current working directory, not the
-            // executable's folder.
-            FileInfo file = new FileInfo("TransMovieHelp.chm");
+            // ヘルプファイルは実行ファイルと同じフォルダ
+            FileInfo file = new FileInfo(Path.Combine(Application.StartupPath, "TransMovieHelp.chm"));
             if (file.Exists)
             {
                 // Mono は関連付けでファイルを開けないので、デスクトップのビューアを xdg-open で起動する
-                Process.Start("xdg-open", "TransMovieHelp.chm");
+                Process.Start("xdg-open", "\"" + file.FullName + "\"");
             }
             else
             {
