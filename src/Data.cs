@@ -3,17 +3,10 @@ using System.Drawing;
 
 namespace TransMovie
 {
-    //
-    // ウィンドウハンドルの実体（中身は持たない）
-    //
-    public struct HWND__
-    {
-    }
-
     /// <summary>
     /// 画面・イベント処理・動画処理で共有するデータ
     /// </summary>
-    public unsafe class Data
+    public class Data
     {
         // 再生状態
         public enum PLAY_STATE
@@ -36,7 +29,7 @@ namespace TransMovie
         public uint save_msg = WM_APP + 7;          // 保存開始
         public uint save_timer_msg = WM_APP + 8;    // 保存終了 (WParam 0:正常 0以外:エラー)
 
-        public HWND__* main_form_hwnd;              // メインフォームのhwnd
+        public IntPtr main_form_hwnd;               // メインフォームのhwnd
         public Rectangle picture_box_rect;          // ピクチャボックスの座標
         public Bitmap capture_bmp;                  // 表示中のフレーム
 

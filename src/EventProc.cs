@@ -5,7 +5,7 @@ namespace TransMovie
     /// <summary>
     /// メインフォームからの指示を動画処理へ渡し、結果をメインフォームへ通知する
     /// </summary>
-    public unsafe class EventProc
+    public class EventProc
     {
         // 指示
         public enum MSG_ID
@@ -113,7 +113,7 @@ namespace TransMovie
         //
         private void PostMessage(uint msg, int wParam)
         {
-            User32.PostMessage((IntPtr)data.main_form_hwnd, msg, (IntPtr)wParam, IntPtr.Zero);
+            User32.PostMessage(data.main_form_hwnd, msg, (IntPtr)wParam, IntPtr.Zero);
             return;
         }
     }

@@ -80,7 +80,7 @@ namespace TransMovie
         private EventProc eventproc;
         private Data data;
         private DirectShowIF dsi;
-        private unsafe HWND__* hWnd;
+        private IntPtr hWnd;
         
         private ValueType window_size;          // クライアントウィンドウの表示前のサイズ
         
@@ -632,7 +632,7 @@ namespace TransMovie
         //
         // 初期化
         //
-        unsafe private void MainForm_Load(object sender, System.EventArgs e)
+        private void MainForm_Load(object sender, System.EventArgs e)
         {
             // ライセンス認証
             licenseNG = false;
@@ -672,7 +672,7 @@ namespace TransMovie
             button_stop.Image = data.getButtonBitmap(0);
 
             // メインフォームのhwnd取得
-            data.main_form_hwnd = (HWND__*)this.Handle.ToPointer();
+            data.main_form_hwnd = this.Handle;
 
             // ピクチャボックスの座標を設定
             Rectangle p = new Rectangle(pictureBox.Left, pictureBox.Top, pictureBox.Width, pictureBox.Height);
@@ -750,7 +750,7 @@ namespace TransMovie
         //
         // 再生
         //
-        unsafe private void button_play_Click(object sender, System.EventArgs e)
+        private void button_play_Click(object sender, System.EventArgs e)
         {
             // 変形データの整合性チェック
             if (radioButton_preview_normal.Checked == false)
@@ -790,7 +790,7 @@ namespace TransMovie
         //
         // 停止
         //
-        unsafe private void button_stop_Click(object sender, System.EventArgs e)
+        private void button_stop_Click(object sender, System.EventArgs e)
         {
             // 再生中のみ適応
             if (data.play_state != (int)Data.PLAY_STATE.STOP)
@@ -1171,7 +1171,7 @@ namespace TransMovie
         //
         // 動画ファイル読込
         //
-        unsafe private void OpenMovieFile(string fileName)
+        private void OpenMovieFile(string fileName)
         {
             // 前の動画ファイルを閉じる
             if (fsMov != null)
@@ -1330,7 +1330,7 @@ namespace TransMovie
         //
         // キャプチャ動画と変形データの整合性チェック
         //
-        unsafe private void CheckChangeTransData(bool fMsg)
+        private void CheckChangeTransData(bool fMsg)
         {
             if (this.data.movie_width != 0 && this.data.movie_height != 0)
             {
@@ -1379,7 +1379,7 @@ namespace TransMovie
         //
         // 表示ウィンドウサイズの設定
         //
-        unsafe private void ChangeWindowSize(int WindowSizeType)
+        private void ChangeWindowSize(int WindowSizeType)
         {
 
             // 同倍率
@@ -1431,7 +1431,7 @@ namespace TransMovie
         /// timers and play_state to match. Every message, handled or not, still reaches
         /// base.WndProc at the end.
         /// </summary>
-        protected unsafe override void WndProc(ref Message m)
+        protected override void WndProc(ref Message m)
         {
             // WndProc runs before MainForm_Load sets data, for example while the handle is being
             // created. Until then every message goes straight to the base class, because reading
