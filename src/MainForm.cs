@@ -82,7 +82,7 @@ namespace TransMovie
         private DirectShowIF dsi;
         private IntPtr hWnd;
         
-        private ValueType window_size;          // クライアントウィンドウの表示前のサイズ
+        private Size window_size;               // クライアントウィンドウの表示前のサイズ
         
         private FileStream fsMov;				// キャプチャで使用する動画ファイル
 		private FileStream fsPrm;               // 変形パラメータファイル
