@@ -1501,7 +1501,7 @@ namespace TransMovie
                 trackBar_play.Value = (int)m.WParam;
                 // Reaching the Maximum of 1000 counts as the end of the movie, so playback is
                 // stopped here rather than left running at the last frame.
-                if (trackBar_play.Value == 1000)
+                if (trackBar_play.Value == trackBar_play.Maximum)
                 {
                     eventproc.SendMessage((int)EventProc.MSG_ID.STOP, 0, 0);
                 }
