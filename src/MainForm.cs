@@ -675,10 +675,9 @@ namespace TransMovie
             data.main_form_hwnd = this.Handle;
 
             // ピクチャボックスの座標を設定
-            Rectangle p = new Rectangle(pictureBox.Left, pictureBox.Top, pictureBox.Width, pictureBox.Height);
             // The picture box rectangle is recorded now and again on every size change, so the
             // rendering side always has the current client area.
-            data.picture_box_rect = p;
+            data.picture_box_rect = new Rectangle(pictureBox.Left, pictureBox.Top, pictureBox.Width, pictureBox.Height);
             
             // 画質レベル初期化
             data.trans_save_type = 1;
@@ -740,8 +739,7 @@ namespace TransMovie
             }
 
             // ピクチャボックスの座標を設定
-            Rectangle p = new Rectangle(pictureBox.Left, pictureBox.Top, pictureBox.Width, pictureBox.Height);
-            data.picture_box_rect = p;
+            data.picture_box_rect = new Rectangle(pictureBox.Left, pictureBox.Top, pictureBox.Width, pictureBox.Height);
 
             // ピクチャボックスサイズ変更メッセージ
             eventproc.SendMessage((int)EventProc.MSG_ID.CHANGE_PICTURE_BOX_SIZE, 0, 0);
@@ -1388,30 +1386,24 @@ namespace TransMovie
                 case 1:
                     {
                         // 50%縮小
-                        int a = this.data.movie_width / 2 - this.ClientSize.Width;
-                        this.Width += a;
+                        this.Width += this.data.movie_width / 2 - this.ClientSize.Width;
                         // ピクチャボックスはフォームと同じだけ伸縮するので、その高さの差だけ変える
                         // (Mono ではフォームが拡大されるため、下のコントロールの高さは一定でない)
-                        int b = this.data.movie_height / 2 - this.pictureBox.Height;
-                        this.Height += b;
+                        this.Height += this.data.movie_height / 2 - this.pictureBox.Height;
                         break;
                     }
                 case 2:
                     {
                         // 100%表示
-                        int a = data.movie_width - this.ClientSize.Width;
-                        this.Width += a;
-                        int b = data.movie_height - this.pictureBox.Height;
-                        this.Height += b;
+                        this.Width += data.movie_width - this.ClientSize.Width;
+                        this.Height += data.movie_height - this.pictureBox.Height;
                         break;
                     }
                 case 3:
                     {
                         // 200%表示
-                        int a = this.data.movie_width * 2 - this.ClientSize.Width;
-                        this.Width += a;
-                        int b = this.data.movie_height * 2 - this.pictureBox.Height;
-                        this.Height += b;
+                        this.Width += this.data.movie_width * 2 - this.ClientSize.Width;
+                        this.Height += this.data.movie_height * 2 - this.pictureBox.Height;
                         break;
                     }
                 default:
