@@ -947,10 +947,10 @@ namespace TransMovie
         //
         private void versionToolStripMenuItem_Click(object sender, System.EventArgs e)
         {
-            VersionInfo VersionInfo = new VersionInfo();
-            VersionInfo.StartPosition = FormStartPosition.CenterParent;
-            VersionInfo.ShowDialog();
-            VersionInfo.Dispose();
+            VersionInfo versionInfo = new VersionInfo();
+            versionInfo.StartPosition = FormStartPosition.CenterParent;
+            versionInfo.ShowDialog();
+            versionInfo.Dispose();
         }
 
         //
@@ -1518,20 +1518,20 @@ namespace TransMovie
                     // The zoom level is taken from whichever size menu item is checked. If none is
                     // checked, 0 is passed and ChangeWindowSize only clears the checks without
                     // resizing.
-                    int a = 0;
+                    int window_size_type = 0;
                     if (HalftoolStripMenuItem.Checked)
                     {
-                        a = 1;
+                        window_size_type = 1;
                     }
                     else if (EqualtoolStripMenuItem.Checked)
                     {
-                        a = 2;
+                        window_size_type = 2;
                     }
                     else if (DoubletoolStripMenuItem.Checked)
                     {
-                        a = 3;
+                        window_size_type = 3;
                     }
-                    this.ChangeWindowSize(a);
+                    this.ChangeWindowSize(window_size_type);
                 }
             }
             
